@@ -5,6 +5,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Sellerix.Authorization.Web.DAL.Models.Core;
 using Sellerix.Authorization.Web.DAL.Repository.NpgsqlEF.Core.DBHelpers;
+using Sellerix.Authorization.Web.Rcl.Helpers;
 using Xunit;
 
 public class Host : WebApplicationFactory<Program>
@@ -51,5 +52,37 @@ public class HistoryTests(Host host) : IClassFixture<Host>
         }
         Assert.Equal("3 2 admin@example.com /c /b", await List(""));
         Assert.Equal("3 2 admin@example.com /a /b", await List("&sidx=id&sord=asc"));
+    }
+
+    [Fact]
+    public void LogChangedWritesOneRecordForTheQueuedSaves()
+    {
+        var logChanged = services.GetRequiredService<LogChanged>();
+        var history = new History { UrlAction = "/a", Changes = "x" };
+        Context.Add(history);
+        Context.SaveChanges();
+        history.UrlAction = "/b";
+        logChanged.ContextBeforeSave(Context);
+        Context.SaveChanges();
+        history.Changes = "y";
+        logChanged.ContextBeforeSave(Context);
+        Context.SaveChanges();
+        var userId = Context.Users.First().Id;
+        logChanged.ContextAfterSave("/save", userId);
+        var record = Context.Histories.OrderBy(x => x.Id).Last();
+        Assert.Equal((userId, "/save", "UrlAction: /a => /b\r\n\nChanges: x => y\r\n\n"), (record.ApplicationUserId, record.UrlAction, record.Changes));
+    }
+
+    [Fact]
+    public void GetTrackedListsModifiedThenDeletedThenAddedAndSkipsNulls()
+    {
+        var modified = new History { Id = 1, UrlAction = "/a", ApplicationUserId = "u" };
+        Context.Attach(modified);
+        modified.UrlAction = "/b";
+        modified.ApplicationUserId = null;
+        modified.Changes = "x";
+        Context.Add(new History { UrlAction = "/c" });
+        Context.Remove(new History { Id = 2 });
+        Assert.Matches(@"^UrlAction: /a => /b\r\n\nId: 2 \r\n(.+\r\n){4}\nId: -\d+ \r\n(.+\r\n){3}UrlAction: /c \r\n\n$", Context.GetTracked());
     }
 }

@@ -27,7 +27,7 @@ namespace Sellerix.Authorization.Web.Rcl.Helpers
                     if (!item.Original.TryGetValue(pair.Key, out var originalValue) || originalValue == null || pair.Value == null || pair.Value.Equals(originalValue))
                         continue;
                     // Example: "Name: Ann => Anna".
-                    sb.AppendFormat("{0}: {1} => {2}\r\n", pair.Key, originalValue, pair.Value);
+                    sb.AppendFormat("{0}: {1} => {2}\r\n", pair.Key.Name, originalValue, pair.Value);
                 }
                 sb.AppendLine();
             }
@@ -39,7 +39,7 @@ namespace Sellerix.Authorization.Web.Rcl.Helpers
                 {
                     // Deleted and added entries list every property, and null values print as
                     // empty text.
-                    sb.AppendFormat("{0}: {1} \r\n", pair.Key, pair.Value);
+                    sb.AppendFormat("{0}: {1} \r\n", pair.Key.Name, pair.Value);
                 }
                 sb.AppendLine();
             }
@@ -49,7 +49,7 @@ namespace Sellerix.Authorization.Web.Rcl.Helpers
             {
                 foreach (var pair in item)
                 {
-                    sb.AppendFormat("{0}: {1} \r\n", pair.Key, pair.Value);
+                    sb.AppendFormat("{0}: {1} \r\n", pair.Key.Name, pair.Value);
                 }
                 sb.AppendLine();
             }
