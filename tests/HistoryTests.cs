@@ -74,7 +74,7 @@ public class HistoryTests(Host host) : IClassFixture<Host>
     }
 
     [Fact]
-    public void GetTrackedListsModifiedThenDeletedThenAddedAndSkipsNulls()
+    public void GetTrackedListsModifiedThenDeletedThenAdded()
     {
         var modified = new History { Id = 1, UrlAction = "/a", ApplicationUserId = "u" };
         Context.Attach(modified);
@@ -83,6 +83,6 @@ public class HistoryTests(Host host) : IClassFixture<Host>
         modified.Changes = "x";
         Context.Add(new History { UrlAction = "/c" });
         Context.Remove(new History { Id = 2 });
-        Assert.Matches(@"^UrlAction: /a => /b\r\n\nId: 2 \r\n(.+\r\n){4}\nId: -\d+ \r\n(.+\r\n){3}UrlAction: /c \r\n\n$", Context.GetTracked());
+        Assert.Matches(@"^ApplicationUserId: u => \r\nChanges:  => x\r\nUrlAction: /a => /b\r\n\nId: 2 \r\n(.+\r\n){4}\nId: -\d+ \r\n(.+\r\n){3}UrlAction: /c \r\n\n$", Context.GetTracked());
     }
 }

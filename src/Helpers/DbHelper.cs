@@ -22,9 +22,8 @@ namespace Sellerix.Authorization.Web.Rcl.Helpers
             {
                 foreach (var pair in item.Current)
                 {
-                    // Only non-null values that differ are written, so a change to or from null
-                    // leaves no line.
-                    if (!item.Original.TryGetValue(pair.Key, out var originalValue) || originalValue == null || pair.Value == null || pair.Value.Equals(originalValue))
+                    // Only values that differ are written; null prints as empty text.
+                    if (!item.Original.TryGetValue(pair.Key, out var originalValue) || Equals(pair.Value, originalValue))
                         continue;
                     // Example: "Name: Ann => Anna".
                     sb.AppendFormat("{0}: {1} => {2}\r\n", pair.Key.Name, originalValue, pair.Value);
